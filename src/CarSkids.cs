@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CarSkids : MonoBehaviour {
+
+	void Update () {
+		// Converts the y rotation from degrees to radians, as startRotation expects.
+		float angle = 0.017453292f * transform.eulerAngles.y;
+		GetComponent<ParticleSystem> ().startRotation = angle;
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class CompliteMission : MonoBehaviour {
+
+	public AchievementManager achM;
+	public GameObject moneyGO;
+
+	/// <summary>
+	/// Called from outside, likely an animation event, to move to the next mission.
+	/// </summary>
+	public void SetMissionCompliteEvent () {
+		achM.SetNewMission ();
+	}
+
+	public void EbableMoneyGO()
+	{
+		moneyGO.SetActive (true);
+	}
+}

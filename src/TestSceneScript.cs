@@ -1,0 +1,17 @@
+using UnityEngine;
+using System.Collections;
+using Heyzap;
+
+public class TestSceneScript : MonoBehaviour {
+
+	void Start () {
+		HeyzapAds.Start ("YOUR_HEYZAP_PUBLISHER_ID", 0);
+		StartCoroutine (StartHeyzap ());
+	}
+
+	IEnumerator StartHeyzap(){
+		// Gives the SDK four seconds after starting before opening the test suite.
+		yield return new WaitForSeconds (4);
+		HeyzapAds.ShowMediationTestSuite ();
+	}
+}
