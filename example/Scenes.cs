@@ -96,7 +96,7 @@ public static class Scenes
 		var go = Obj(name, null, new Vector3(0, 20, -10), "MainCamera");
 		go.transform.eulerAngles = new Vector3(60, 0, 0);
 		var cam = go.AddComponent<Camera>();
-		cam.orthographicSize = 10;
+		cam.orthographicSize = 8;
 		return cam;
 	}
 

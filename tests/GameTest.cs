@@ -51,6 +51,39 @@ public abstract class GameTest : IDisposable
 	protected static int Pref(string key) => PlayerPrefs.GetInt(key);
 	protected static int Count(string text, string part) => text.Split(part).Length - 1;
 
+	protected static GameObject Player => GameObject.FindWithTag("Player");
+
+	/// <summary>Runs frames until the condition holds (at most the given seconds).</summary>
+	protected static void WaitUntil(Func<bool> done, float seconds = 30f)
+	{
+		for (int n = (int)(seconds * 60); n > 0 && !done(); n--) Engine.Frame();
+		Assert.True(done(), "waited in vain");
+	}
+
+	/// <summary>From the menu into a run, driving: the first tap starts the car.</summary>
+	protected void StartRun(params (string key, int value)[] prefs)
+	{
+		Launch(0, prefs);
+		Do("wait 0.5", "click PlayButtonPressed", "wait 1", "tap");
+	}
+
+	/// <summary>Plays for the given seconds, tapping whenever the car heads off the road.</summary>
+	protected void Drive(float seconds)
+	{
+		var car = Player;
+		float lastX = car.transform.position.x;
+		bool turning = false;
+		for (int n = (int)(seconds * 60); n > 0; n--)
+		{
+			float x = car.transform.position.x;
+			bool outward = (x - lastX) * x > 0;
+			lastX = x;
+			if (outward && !turning && Math.Abs(x) > 2f) Do("tap");
+			else Engine.Frame();
+			turning = outward && (turning || Math.Abs(x) > 2f);
+		}
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(console);
