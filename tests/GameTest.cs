@@ -71,6 +71,7 @@ public abstract class GameTest : IDisposable
 	protected void Drive(float seconds)
 	{
 		var car = Player;
+		if (car == null) return;
 		float lastX = car.transform.position.x;
 		bool turning = false;
 		for (int n = (int)(seconds * 60); n > 0; n--)
@@ -78,6 +79,7 @@ public abstract class GameTest : IDisposable
 			float x = car.transform.position.x;
 			bool outward = (x - lastX) * x > 0;
 			lastX = x;
+			if (car.tag != "Player") return;
 			if (outward && !turning && Math.Abs(x) > 2f) Do("tap");
 			else Engine.Frame();
 			turning = outward && (turning || Math.Abs(x) > 2f);

@@ -47,14 +47,18 @@ public class RunTests : GameTest
 		car.transform.position = Player.transform.position + Vector3.forward * 3;
 		var shown = Do("wait 0.05");
 		Assert.Contains("| +1", shown);
+		var floating = Obj("ScoreText(Clone)");
+		float y = floating.transform.position.y;
 		Assert.True(int.Parse(Text("Score")) > score);
 		Assert.Equal(0.79f, Player.GetComponent<PlayerCar>().uihp.line.localScale.x, 3);
 		Assert.Equal(1, Player.GetComponent<PlayerCar>().carCrushCounter);
 		Assert.Equal("Crash", car.tag);
 		Assert.Equal(Color.yellow, Obj("Star1").GetComponent<Image>().color);
 		Assert.True(Obj("StarSound1").GetComponent<AudioSource>().isPlaying);
+		Engine.Frame();
+		Assert.True(floating.transform.position.y > y);
 		Drive(0.5f);
-		Assert.False(Active("ScoreText(Clone)"));
+		Assert.False(floating.activeSelf);
 
 		car.transform.position = Player.transform.position + Vector3.forward * 3;
 		Do("wait 0.05");
