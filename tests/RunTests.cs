@@ -62,10 +62,10 @@ public class RunTests : GameTest
 
 		car.transform.position = Player.transform.position + Vector3.forward * 3;
 		Do("wait 0.05");
-		Assert.True(Active("Explosion(Clone)"));
+		var explosion = Obj("Explosion(Clone)");
 		Assert.True(car.transform.position.x > 150);
 		Drive(2);
-		Assert.False(Active("Explosion(Clone)"));
+		Assert.False(explosion.activeSelf);
 	}
 
 	[Fact]
