@@ -64,7 +64,7 @@ public class RunTests : GameTest
 		Do("wait 0.05");
 		var explosion = Obj("Explosion(Clone)");
 		Assert.True(car.transform.position.x > 150);
-		Drive(2);
+		Do("wait 2");
 		Assert.False(explosion.activeSelf);
 	}
 
