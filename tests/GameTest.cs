@@ -86,6 +86,24 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	/// <summary>Lets the car leave the road, then waits for the end panel.</summary>
+	protected void EndRun()
+	{
+		var car = Player;
+		WaitUntil(() => car.tag == "Crash");
+		Do("wait 1");
+	}
+
+	/// <summary>Runs from the menu, each started with Play and ended off the road.</summary>
+	protected void Runs(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			Do("click PlayButtonPressed", "wait 1", "tap");
+			EndRun();
+		}
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(console);
