@@ -56,7 +56,7 @@ public abstract class GameTest : IDisposable
 	/// <summary>Runs frames until the condition holds (at most the given seconds).</summary>
 	protected static void WaitUntil(Func<bool> done, float seconds = 30f)
 	{
-		for (int n = (int)(seconds * 60); n > 0 && !done(); n--) Engine.Frame();
+		for (int n = (int)Math.Round(seconds * 60); n > 0 && !done(); n--) Engine.Frame();
 		Assert.True(done(), "waited in vain");
 	}
 
@@ -67,22 +67,24 @@ public abstract class GameTest : IDisposable
 		Do("wait 0.5", "click PlayButtonPressed", "wait 1", "tap");
 	}
 
-	/// <summary>Plays for the given seconds, tapping whenever the car heads off the road.</summary>
-	protected void Drive(float seconds)
+	GameObject driven;
+	float lastX;
+	bool turning;
+
+	/// <summary>Plays for the given seconds, tapping once each time the car heads off the road.</summary>
+	protected void Drive(float seconds, Func<bool> until = null)
 	{
 		var car = Player;
 		if (car == null) return;
-		float lastX = car.transform.position.x;
-		bool turning = false;
-		for (int n = (int)(seconds * 60); n > 0; n--)
+		if (car != driven) (driven, lastX, turning) = (car, car.transform.position.x, false);
+		for (int n = (int)Math.Round(seconds * 60); n > 0 && car.tag == "Player" && until?.Invoke() != true; n--)
 		{
-			float x = car.transform.position.x;
-			bool outward = (x - lastX) * x > 0;
+			float x = car.transform.position.x, ahead = x + (x - lastX) * 30;
+			bool outward = (x - lastX) * x > 0, far = Math.Abs(ahead) > 4f;
 			lastX = x;
-			if (car.tag != "Player") return;
-			if (outward && !turning && Math.Abs(x) > 2f) Do("tap");
+			if (outward && !turning && far) { Do("tap"); n--; }
 			else Engine.Frame();
-			turning = outward && (turning || Math.Abs(x) > 2f);
+			turning = outward && (turning || far);
 		}
 	}
 

@@ -8,6 +8,7 @@ public class MissionTests : GameTest
 	public void AMetMissionPaysItsRewardAndShowsTheNext()
 	{
 		StartRun(("CurMissionNum", 0), ("MoneyScore", 500));
+		Obj("Coin").SetActive(false);
 		var car = Player;
 		Drive(10);
 		Assert.True(int.Parse(Text("Score")) >= 20);
