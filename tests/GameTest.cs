@@ -68,6 +68,8 @@ public abstract class GameTest : IDisposable
 	}
 
 	GameObject driven;
+	/// <summary>How far from the middle the steering helper lets the car head before it taps.</summary>
+	protected float reach = 4f;
 	float lastX;
 	bool turning;
 
@@ -80,7 +82,7 @@ public abstract class GameTest : IDisposable
 		for (int n = (int)Math.Round(seconds * 60); n > 0 && car.tag == "Player" && until?.Invoke() != true; n--)
 		{
 			float x = car.transform.position.x, ahead = x + (x - lastX) * 30;
-			bool outward = (x - lastX) * x > 0, far = Math.Abs(ahead) > 4f;
+			bool outward = (x - lastX) * x > 0, far = Math.Abs(ahead) > reach;
 			lastX = x;
 			if (outward && !turning && far) { Do("tap"); n--; }
 			else Engine.Frame();
