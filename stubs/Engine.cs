@@ -195,7 +195,7 @@ namespace UnityEngine
 			if (from is Behaviour b) ((Behaviour)to).isEnabled = b.isEnabled;
 			for (var type = from.GetType(); type != typeof(Behaviour) && type != typeof(Component) && type != typeof(MonoBehaviour); type = type.BaseType)
 				foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && (engineType || (f.IsPublic && !f.IsNotSerialized)))
+					if (!f.IsInitOnly && (engineType || (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute)))))
 						f.SetValue(to, CopyValue(f.GetValue(from), map));
 		}
 
