@@ -157,7 +157,7 @@ public static class Scenes
 		police.carEngine = Sound(car, "engine", true);
 		police.siren = Sound(car, "siren", true);
 		police.carEngine.playOnAwake = police.siren.playOnAwake = false;
-		police.shooter = Anim(Obj("Gun", car.transform), false, Clip("PoliceShoot"));
+		police.shooter = Anim(Obj("Gun", car.transform), false, Clip("PoliceShoot", 1f));
 		return Engine.MakePrefab(car);
 	}
 

@@ -10,12 +10,12 @@ public class ChaseTests : GameTest
 	static bool Playing(string sound) => Obj(sound).GetComponent<AudioSource>().isPlaying;
 	static float Hp => Player.GetComponent<PlayerCar>().uihp.line.localScale.x;
 
-	/// <summary>A run whose chase steps up every second, started by hitting a car.</summary>
-	void Chase()
+	/// <summary>A run whose chase steps up every so many seconds, started by hitting a car.</summary>
+	void Chase(float timeToChase = 1)
 	{
 		StartRun();
 		Drive(1);
-		One<PlayerControl>().timeToChase = 1;
+		One<PlayerControl>().timeToChase = timeToChase;
 		Tagged("Car")[0].transform.position = Player.transform.position + Vector3.forward * 3;
 		Do("wait 0.05");
 	}
@@ -36,13 +36,39 @@ public class ChaseTests : GameTest
 		Assert.False(police.GetComponent<Rigidbody>().isKinematic);
 		Assert.True(Lit("Star2") && Playing("StarSound2"));
 		Assert.Equal(2, Tagged("PoliceCar").Length);
-		Assert.Contains(Tagged("Barricade"), b => b.transform.position.z > Player.transform.position.z + 40);
+		var barricade = Obj("Barricade(Clone)");
+		Assert.True(barricade.transform.position.z > Player.transform.position.z + 40);
 		var before = Tagged("PoliceCar");
 		Drive(2);
 		Assert.True(Lit("Star3") && Playing("StarSound3"));
 		Assert.Contains(Tagged("PoliceCar"), p => !before.Contains(p));
 		Assert.Single(Tagged("Helicopter"));
 		Assert.Contains(Camera.main.GetComponents<AudioSource>(), a => a.clip != null && a.clip.name.StartsWith("police"));
+		barricade.transform.position = Player.transform.position - Vector3.forward * 101;
+		Engine.Frame();
+		Assert.False(barricade.activeSelf);
+	}
+
+	[Fact]
+	public void PoliceShootThePlayerInLineFor6()
+	{
+		Chase(8);
+		var police = Tagged("PoliceCar").Single().GetComponent<NPC_Police_Control>();
+		float hp = Hp;
+		bool shot = false;
+		Drive(15, () =>
+		{
+			shot |= police.shooter.isPlaying && System.Math.Abs(hp - Hp - 0.06f) < 1e-4f;
+			if (Hp < 0.5f) Obj("Repair").transform.position = Player.transform.position;
+			if (police.shooter.isPlaying)
+			{
+				var p = Player.transform.position;
+				Player.transform.position = new Vector3(police.transform.position.x + 0.65f, p.y, p.z);
+			}
+			hp = Hp;
+			return shot;
+		});
+		Assert.True(shot);
 	}
 
 	[Fact]
@@ -72,6 +98,8 @@ public class ChaseTests : GameTest
 			Engine.Frame();
 		}
 		Assert.Equal(0.65f, Hp, 3);
+		Engine.Frame();
+		Assert.InRange(Player.transform.eulerAngles.y, 320f, 340f);
 		Assert.True(Player.GetComponent<PlayerCar>().tyresPop.isPlaying);
 	}
 
@@ -135,6 +163,9 @@ public class ChaseTests : GameTest
 		Assert.True(Active("SpeedFX"));
 		Assert.Equal(30f, One<PlayerControl>().playerSpeed);
 		Assert.True(AchievementManager.speedUpOpen);
+		int step = int.Parse(Text("Score"));
+		Drive(1, () => Text("Score") != step.ToString());
+		Assert.Equal(step + 2, int.Parse(Text("Score")));
 		Drive(5);
 		Assert.Equal(20f, One<PlayerControl>().playerSpeed);
 		Assert.False(Active("SpeedFX"));

@@ -103,7 +103,9 @@ public abstract class GameTest : IDisposable
 	{
 		for (int i = 0; i < count; i++)
 		{
-			Do("click PlayButtonPressed", "wait 1", "tap");
+			Do("click PlayButtonPressed");
+			WaitUntil(() => Player != null, 5);
+			Do("wait 0.5", "tap");
 			EndRun();
 		}
 	}

@@ -57,6 +57,18 @@ public class ServiceTests : GameTest
 	}
 
 	[Fact]
+	public void AfterTheFirstBonusItsButtonWaitsFor14Plays()
+	{
+		Launch(0, ("MoneySafe", 75));
+		Do("wait 0.5");
+		Runs(15);
+		Assert.False(Active("MoneySafeButton"));
+		Runs(1);
+		Do("wait 2");
+		Assert.True(Active("MoneySafeButton"));
+	}
+
+	[Fact]
 	public void NoAdsBoughtMeansNoBannerNorInterstitial()
 	{
 		Launch(0, ("IsIAPBuyed", 0));

@@ -45,7 +45,8 @@ public class WorldTests : GameTest
 		Assert.Equal(day.sunColors.Evaluate(DayNight.gameTime), day.sun.color);
 		Assert.Equal(day.skyColors.Evaluate(DayNight.gameTime), RenderSettings.ambientLight);
 		Assert.Equal(0f, day.nightSounds.volume);
-		Do("wait 13");
+		WaitUntil(() => Camera.main.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip.name.StartsWith("driver")), 13);
+		Do("wait " + (15 - Time.time).ToString(CultureInfo.InvariantCulture));
 		Assert.True(day.nightSounds.volume > 0f && day.daySounds.volume < 1f);
 		Assert.Equal("Summer", DayNight.mapPreset);
 		WaitUntil(() => day.rainEffect.emission.enabled, 64 - 15);
