@@ -22,8 +22,8 @@ namespace Heyzap
 
 	public class HZBannerShowOptions
 	{
-		public const string POSITION_TOP = "top", POSITION_BOTTOM = "bottom";
-		public string Position = POSITION_TOP;
+		public const string POSITION_BOTTOM = "bottom";
+		public string Position = "top";
 	}
 
 	public static class HZBannerAd

@@ -266,15 +266,17 @@ namespace UnityEngine
 				c.started = true;
 				Send(c, "Start");
 			}
-			foreach (var c in Live<MonoBehaviour>().Where(c => c.started)) if (c.enabled && c.gameObject.activeInHierarchy) Send(c, "Update");
+			foreach (var c in Live<MonoBehaviour>().Where(c => c.started)) if (Runs(c)) Send(c, "Update");
 			foreach (var c in Live<MonoBehaviour>()) c.Resume(false);
 			Physics.Contacts(ref touching);
 			foreach (var c in Live<Component>()) if (c.gameObject.activeInHierarchy) c.Advance();
-			foreach (var c in Live<MonoBehaviour>().Where(c => c.started)) if (c.enabled && c.gameObject.activeInHierarchy) Send(c, "LateUpdate");
+			foreach (var c in Live<MonoBehaviour>().Where(c => c.started)) if (Runs(c)) Send(c, "LateUpdate");
 			foreach (var c in Live<MonoBehaviour>()) c.Resume(true);
 			Input.EndFrame();
 			if (pendingScene.HasValue) LoadNow(pendingScene.Value);
 		}
+
+		static bool Runs(MonoBehaviour c) => c.enabled && !c.destroyed && c.gameObject.activeInHierarchy;
 
 		public static void Run(float seconds)
 		{

@@ -70,7 +70,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public float distance { get; internal set; }
-		public Vector3 point { get; internal set; }
 		public Transform transform => collider?.transform;
 	}
 
@@ -107,7 +106,7 @@ namespace UnityEngine
 				}
 				if (miss || inside || near > best) continue;
 				best = near;
-				hit = new RaycastHit { collider = c, distance = near, point = origin + dir * near };
+				hit = new RaycastHit { collider = c, distance = near };
 			}
 			return hit.collider != null;
 		}
