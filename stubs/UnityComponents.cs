@@ -155,6 +155,7 @@ namespace UnityEngine
 		public AnimationClip Event(float time, string functionName)
 		{
 			events.Add(new AnimationEvent { time = time, functionName = functionName });
+			events.Sort((a, b) => a.time.CompareTo(b.time));
 			return this;
 		}
 	}
@@ -202,7 +203,7 @@ namespace UnityEngine
 			if (current == null || !enabled) return;
 			var c = current;
 			elapsed += Time.deltaTime;
-			var events = c.events.OrderBy(e => e.time).ToList();
+			var events = c.events;
 			while (current == c && nextEvent < events.Count && events[nextEvent].time <= elapsed)
 				Engine.SendMessage(gameObject, events[nextEvent++].functionName);
 			if (current == c && elapsed >= c.length)
