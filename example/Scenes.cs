@@ -31,15 +31,16 @@ public static class Scenes
 
 	static AudioClip[] Clips(string name, int count) => Enumerable.Range(1, count).Select(i => new AudioClip(name + i, 1.5f)).ToArray();
 
-	static AudioSource Sound(GameObject go, string clip, bool loop = false)
+	static AudioSource Sound(GameObject go, string clip, bool loop = false, bool playOnAwake = true)
 	{
 		var a = go.AddComponent<AudioSource>();
 		a.clip = new AudioClip(clip, loop ? 30f : 1f);
-		a.loop = a.playOnAwake = loop;
+		a.loop = loop;
+		a.playOnAwake = loop && playOnAwake;
 		return a;
 	}
 
-	static AudioSource Sound(Transform parent, string name, bool loop = false) => Sound(Obj(name, parent), name, loop);
+	static AudioSource Sound(Transform parent, string name, bool loop = false, bool playOnAwake = true) => Sound(Obj(name, parent), name, loop, playOnAwake);
 
 	static ParticleSystem Particles(Transform parent, string name, bool loop = true, bool playOnAwake = true, float duration = 1f)
 	{
@@ -137,8 +138,7 @@ public static class Scenes
 		npc.turnLeftEffect = Obj("TurnLeft", car.transform, default, null, false);
 		npc.turnRightEffect = Obj("TurnRight", car.transform, default, null, false);
 		npc.carCrash = Sound(car, "crash");
-		npc.engineSound = Sound(car, "engine", true);
-		npc.engineSound.playOnAwake = false;
+		npc.engineSound = Sound(car, "engine", true, false);
 		npc.extraStopSound = Sound(car, "brakes");
 		npc.bipSound = Sound(car, "horn");
 		npc.bipClips = Clips("horn", 2);
@@ -154,9 +154,8 @@ public static class Scenes
 		police.collide.enabled = false;
 		police.nightLight = NightLight(car.transform);
 		police.carCrash = Sound(car, "crash");
-		police.carEngine = Sound(car, "engine", true);
-		police.siren = Sound(car, "siren", true);
-		police.carEngine.playOnAwake = police.siren.playOnAwake = false;
+		police.carEngine = Sound(car, "engine", true, false);
+		police.siren = Sound(car, "siren", true, false);
 		police.shooter = Anim(Obj("Gun", car.transform), false, Clip("PoliceShoot", 1f));
 		return Engine.MakePrefab(car);
 	}
@@ -289,9 +288,8 @@ public static class Scenes
 		day.rainEffect = Weather(go.transform, "Rain");
 		day.snowEffect = Weather(go.transform, "Snow");
 		day.sandEffect = Weather(go.transform, "Sand");
-		day.rainSounds = Sound(sounds, "Rain", true);
-		day.stormSounds = Sound(sounds, "Storm", true);
-		day.rainSounds.playOnAwake = day.stormSounds.playOnAwake = false;
+		day.rainSounds = Sound(sounds, "Rain", true, false);
+		day.stormSounds = Sound(sounds, "Storm", true, false);
 		day.thunderSound = Sound(sounds, "Thunder");
 
 		var voices = go.AddComponent<AudioEvent>();
@@ -329,8 +327,7 @@ public static class Scenes
 		if (!run)
 		{
 			var music = Obj("Music");
-			music.AddComponent<DontDestroy>().audioS = Sound(music, "Music", true);
-			music.GetComponent<AudioSource>().playOnAwake = false;
+			music.AddComponent<DontDestroy>().audioS = Sound(music, "Music", true, false);
 			var display = Solid("DisplayCar", null, default, new Vector3(2, 1.5f, 4), "Player");
 			gen.player = display;
 			return;
@@ -416,8 +413,7 @@ public static class Scenes
 			car.AddComponent<Renderer>().material = new Material("Locked");
 			var fx = car.AddComponent<CarShopFX>();
 			fx.engineStart = Sound(car, "EngineStart");
-			fx.engineLoop = Sound(car, "EngineLoop", true);
-			fx.engineLoop.playOnAwake = false;
+			fx.engineLoop = Sound(car, "EngineLoop", true, false);
 			fx.smokeFX = Particles(car.transform, "Smoke", true, false);
 			Anim(car, false, Clip("CarFocus"));
 			return car;
