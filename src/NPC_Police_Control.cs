@@ -171,6 +171,9 @@ public class NPC_Police_Control : MonoBehaviour
 		gameObject.layer = 0;
 
 		move = true;
+		health = 2;
+		collide.enabled = false;
+		GetComponent<Rigidbody>().isKinematic = true;
 		carEngine.pitch = Random.Range(.9f, 1.3f);
 		carEngine.Play();
 		siren.Play();

@@ -136,6 +136,7 @@ public class Shop : MonoBehaviour {
 			PlayerPrefs.SetInt("CurPlayerCarNum", carInd);
 			cars[carInd].GetComponent<Renderer>().material = carMat;
 			cars[carInd].GetComponent<CarShopFX>().StartCoroutine("CarFocusFX");
+			SetCostOnButton(); //The bought car now shows as owned
 		}
 		else if(curCarCost == 0){ //If car was selected - allow to choose it
 			int carInd = (int)(curCarPos.z / 12.0f);

@@ -103,15 +103,9 @@ public class ChaseTests : GameTest
 		Assert.True(Player.GetComponent<PlayerCar>().tyresPop.isPlaying);
 	}
 
-	[Fact]
-	public void PoliceWreckTrafficThenAreWreckedAndGoBackOutOfView()
+	/// <summary>Once the police car is seen, it knocks two cars away and is wrecked by the third.</summary>
+	void TwoHitsThenWrecked(GameObject police)
 	{
-		StartRun();
-		Drive(1);
-		var cars = Tagged("Car");
-		cars[0].transform.position = Player.transform.position + Vector3.forward * 3;
-		Do("wait 0.05");
-		var police = Tagged("PoliceCar").Single();
 		Drive(5, () => police.GetComponent<BoxCollider>().enabled);
 		var traffic = Tagged("Car")[0];
 		traffic.transform.position = police.transform.position + Vector3.forward;
@@ -122,11 +116,36 @@ public class ChaseTests : GameTest
 		traffic.transform.position = police.transform.position + Vector3.forward;
 		Engine.Frame();
 		Assert.True(traffic.transform.position.x > 150);
+		Assert.True(police.GetComponent<NPC_Police_Control>().siren.isPlaying);
 		var third = Tagged("Car")[0];
 		third.transform.position = police.transform.position + Vector3.forward;
 		Engine.Frame();
 		Assert.False(police.GetComponent<NPC_Police_Control>().siren.isPlaying);
-		WaitUntil(() => !police.activeSelf, 10);
+	}
+
+	[Fact]
+	public void PoliceWreckTrafficThenAreWreckedAndComeBackFromThePoolWhole()
+	{
+		StartRun();
+		Drive(1);
+		var cars = Tagged("Car");
+		cars[0].transform.position = Player.transform.position + Vector3.forward * 3;
+		Do("wait 0.05");
+		var police = Tagged("PoliceCar").Single();
+		TwoHitsThenWrecked(police);
+		Drive(10, () => !police.activeSelf);
+		Assert.False(police.activeSelf);
+
+		var pool = One<ObjectPoolManager>();
+		for (GameObject taken = null; taken != police; )
+		{
+			taken = pool.PlaceRandomPoliceRegularCar(Player.transform.position - Vector3.forward * 15);
+			if (taken != police) pool.HideGameObject(taken, "PoliceCar");
+		}
+		Engine.Frame();
+		Assert.False(police.GetComponent<BoxCollider>().enabled);
+		Assert.True(police.GetComponent<Rigidbody>().isKinematic);
+		TwoHitsThenWrecked(police);
 	}
 
 	[Fact]

@@ -34,6 +34,10 @@ public class ShopTests : GameTest
 		Assert.Equal(1, Pref("CurPlayerCarNum"));
 		Assert.True(EngineRuns(1));
 		Assert.False(EngineRuns(0));
+		Assert.True(Active("Key") && !Active("Price"));
+		Do("click Buy", "wait 1");
+		Assert.Equal(250, Pref("MoneyScore"));
+		Assert.Equal(1, Pref("CurPlayerCarNum"));
 
 		Do("swipe -200", "wait 1", "swipe -200", "wait 1", "click Buy", "wait 1");
 		Assert.Equal(250, Pref("MoneyScore"));
