@@ -176,7 +176,9 @@ public static class Scenes
 		ps.shadow.AddComponent<Renderer>();
 		Engine.MakePrefab(spikes);
 		var heli = Obj("Helicopter", null, default, "Helicopter");
-		heli.AddComponent<NPC_Helicopter_Police>().policeSpikes = spikes;
+		var police = heli.AddComponent<NPC_Helicopter_Police>();
+		police.policeSpikes = spikes;
+		police.followDist = 18;
 		Obj("Body", heli.transform, new Vector3(0, 8.5f, 0)).AddComponent<Renderer>();
 		Sound(heli, "rotor", true);
 		return Engine.MakePrefab(heli);
@@ -265,6 +267,20 @@ public static class Scenes
 		gen.cameraTr = go.transform;
 		gen.roadSpawnLenght = 36;
 		gen.carSpawnLenght = 60;
+		// DayNight wakes before ObjectPoolManager, whose Awake sets the season's weather on it.
+		var day = go.AddComponent<DayNight>();
+		day.sun = sun;
+		day.sunColors = new Gradient { colorKeys = new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(new Color(0.3f, 0.3f, 0.6f), 1) } };
+		day.skyColors = new Gradient { colorKeys = new[] { new GradientColorKey(new Color(0.8f, 0.8f, 0.8f), 0), new GradientColorKey(new Color(0.1f, 0.1f, 0.3f), 1) } };
+		day.daySounds = Sound(sounds, "DaySounds", true);
+		day.nightSounds = Sound(sounds, "NightSounds", true);
+		day.rainEffect = Weather(go.transform, "Rain");
+		day.snowEffect = Weather(go.transform, "Snow");
+		day.sandEffect = Weather(go.transform, "Sand");
+		day.rainSounds = Sound(sounds, "Rain", true, false);
+		day.stormSounds = Sound(sounds, "Storm", true, false);
+		day.thunderSound = Sound(sounds, "Thunder");
+
 		var opm = go.AddComponent<ObjectPoolManager>();
 		opm.allPlayerCars = Enumerable.Range(0, 4).Select(PlayerCar).ToArray();
 		opm.allRoadPartsSummer = new[] { RoadPart("Summer", 0), RoadPart("Summer", 1) };
@@ -278,19 +294,6 @@ public static class Scenes
 		opm.explEffect = Explosion();
 		opm.textEffect = ScoreText();
 		opm.scoreFXCanv = canvas;
-
-		var day = go.AddComponent<DayNight>();
-		day.sun = sun;
-		day.sunColors = new Gradient { colorKeys = new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(new Color(0.3f, 0.3f, 0.6f), 1) } };
-		day.skyColors = new Gradient { colorKeys = new[] { new GradientColorKey(new Color(0.8f, 0.8f, 0.8f), 0), new GradientColorKey(new Color(0.1f, 0.1f, 0.3f), 1) } };
-		day.daySounds = Sound(sounds, "DaySounds", true);
-		day.nightSounds = Sound(sounds, "NightSounds", true);
-		day.rainEffect = Weather(go.transform, "Rain");
-		day.snowEffect = Weather(go.transform, "Snow");
-		day.sandEffect = Weather(go.transform, "Sand");
-		day.rainSounds = Sound(sounds, "Rain", true, false);
-		day.stormSounds = Sound(sounds, "Storm", true, false);
-		day.thunderSound = Sound(sounds, "Thunder");
 
 		var voices = go.AddComponent<AudioEvent>();
 		voices.policeForPlayer = Clips("policeForPlayer", 2);
@@ -319,7 +322,7 @@ public static class Scenes
 		buttons.soundOffSprite = new Sprite("SoundOff");
 		buttons.soundSpriteRenderer = Obj("SoundButton", panel.transform, default, null, true, true).AddComponent<Image>();
 		buttons.soundSpriteRenderer.sprite = buttons.soundOnSprite;
-		buttons.disableButtonsForShare = new[] { "ShareButton", "PlayButton", "ShopButton" }.Select(n => Obj(n, panel.transform, default, null, true, true)).ToArray();
+		buttons.disableButtonsForShare = (run ? new[] { "ShareButton", "PlayButton", "ShopButton" } : new[] { "PlayButton", "ShopButton" }).Select(n => Obj(n, panel.transform, default, null, true, true)).ToArray();
 
 		go.AddComponent<Pool>();
 		Anim(go, false, Clip("CameraShake", 0.3f));

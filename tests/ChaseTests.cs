@@ -72,7 +72,7 @@ public class ChaseTests : GameTest
 	}
 
 	[Fact]
-	public void HelicopterSpikesFallAndCostTheCar35()
+	public void HelicopterSpikesLandInTheCarsPathAndCostIt35()
 	{
 		Chase();
 		Drive(4.5f);
@@ -86,21 +86,17 @@ public class ChaseTests : GameTest
 		Assert.InRange(spikes.transform.position.z - heli.transform.position.z, -1f, 5f);
 		float y = spikes.transform.position.y;
 		var shadow = spikes.GetComponent<PoliceSpikes>().shadow.transform;
-		Obj("Repair").transform.position = Player.transform.position;
 		Drive(0.1f);
 		Assert.True(spikes.transform.position.y < y);
 		Assert.Equal(new Vector3(spikes.transform.position.x, 0.01f, spikes.transform.position.z), shadow.position);
-		Assert.Equal(1f, Hp);
-		Drive(1, () => Hp < 1f);
-		if (Hp == 1f)
-		{
-			spikes.transform.position = Player.transform.position;
-			Engine.Frame();
-		}
-		Assert.Equal(0.65f, Hp, 3);
+		foreach (var car in Tagged("Car")) car.transform.position += Vector3.right * 100;
+		var tyres = Player.GetComponent<PlayerCar>().tyresPop;
+		float hp = Hp;
+		Drive(1.5f, () => { if (tyres.isPlaying) return true; hp = Hp; return false; });
+		Assert.True(tyres.isPlaying);
+		Assert.Equal(hp - 0.35f, Hp, 3);
 		Engine.Frame();
 		Assert.InRange(Player.transform.eulerAngles.y, 320f, 340f);
-		Assert.True(Player.GetComponent<PlayerCar>().tyresPop.isPlaying);
 	}
 
 	/// <summary>Once the police car is seen, it knocks two cars away and is wrecked by the third.</summary>

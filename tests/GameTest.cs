@@ -20,6 +20,7 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_PREFS", Path.Combine(dir, "prefs.txt"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "Data"));
+		Environment.SetEnvironmentVariable("GAME_SEED", null);
 		CultureInfo.CurrentCulture = new CultureInfo("en-US");
 		Console.SetOut(output);
 	}

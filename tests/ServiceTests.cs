@@ -115,6 +115,7 @@ public class ServiceTests : GameTest
 	{
 		Launch(0);
 		Do("wait 0.5");
+		Assert.False(Active("ShareButton"));
 		Runs(1);
 		string score = Text("Score");
 		Host.Command("click SharePressed");

@@ -35,10 +35,21 @@ public class WorldTests : GameTest
 		Assert.False(Engine.SceneObjects().Single(g => g.name == "Tutorial").GetComponent<Tutorial>().enabled);
 	}
 
+	/// <summary>Starts scene 1 with the next seed after the given one that gives that road; returns the seed.</summary>
+	int LaunchRunOn(string preset, int seed = 0)
+	{
+		do
+		{
+			System.Environment.SetEnvironmentVariable("GAME_SEED", (++seed).ToString());
+			Launch(1);
+		} while (DayNight.mapPreset != preset);
+		return seed;
+	}
+
 	[Fact]
 	public void DayTurnsToNightAndTheWeatherComesWithItsSounds()
 	{
-		Launch(1);
+		LaunchRunOn("Summer");
 		Do("wait 2");
 		var day = One<DayNight>();
 		Assert.Equal(Time.time / 24f, DayNight.gameTime, 3);
@@ -48,10 +59,28 @@ public class WorldTests : GameTest
 		WaitUntil(() => Camera.main.GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip.name.StartsWith("driver")), 13);
 		Do("wait " + (15 - Time.time).ToString(CultureInfo.InvariantCulture));
 		Assert.True(day.nightSounds.volume > 0f && day.daySounds.volume < 1f);
-		Assert.Equal("Summer", DayNight.mapPreset);
 		WaitUntil(() => day.rainEffect.emission.enabled, 64 - 15);
 		Assert.True(day.rainSounds.isPlaying);
 		WaitUntil(() => day.thunderSound.isPlaying, 40);
+	}
+
+	[Fact]
+	public void SnowAndSandStormsNeverThunder()
+	{
+		int seed = 0;
+		foreach (var preset in new[] { "Winter", "Desert" })
+		{
+			seed = LaunchRunOn(preset, seed);
+			var day = One<DayNight>();
+			var storm = preset == "Winter" ? day.snowEffect : day.sandEffect;
+			WaitUntil(() => storm.emission.enabled, 64);
+			Assert.True(day.stormSounds.isPlaying);
+			for (int n = 30 * 60; n > 0 && storm.emission.enabled; n--)
+			{
+				Engine.Frame();
+				Assert.False(day.thunderSound.isPlaying);
+			}
+		}
 	}
 
 	[Fact]
