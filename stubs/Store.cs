@@ -1,9 +1,11 @@
 // Stand-ins for the billing, game-services, share and promo plug-ins (UM_InAppPurchaseManager,
 // UM_GameServiceManager, UM_ShareUtility, TelbetorPromo) and the Android bridge (AndroidJavaClass,
 // AndroidJavaObject). No store, sign-in, share sheet or device here: each call prints one line of what it
-// did. Billing answers unpaid; only a test's own call (AnswerPaidForTest) makes it answer paid.
+// did. Billing answers unpaid; only a test's own call (AnswerPaidForTest) makes it answer paid. A requested
+// promo loads, then shows as an ad does: PromoIsOn goes to the scene's objects, PromoIsOff when it closes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class UM_BillingConnectionResult
@@ -81,8 +83,32 @@ public static class UM_ShareUtility
 
 public static class TelbetorPromo
 {
-	public static void RequestTelbetorPromo() => Console.WriteLine("[promo] promo requested");
+	/// <summary>Real seconds for a requested promo to load, and then to stay over the game.</summary>
+	const float LoadSeconds = 0.5f, PromoSeconds = 3f;
+
+	/// <summary>Loads the promo, then shows it over the game: the scene's objects get PromoIsOn, then
+	/// PromoIsOff when it closes.</summary>
+	public static void RequestTelbetorPromo()
+	{
+		Console.WriteLine("[promo] promo requested");
+		Engine.After(LoadSeconds, () =>
+		{
+			Console.WriteLine("[promo] promo shown");
+			Tell("PromoIsOn");
+			Engine.After(PromoSeconds, () =>
+			{
+				Console.WriteLine("[promo] promo closed");
+				Tell("PromoIsOff");
+			});
+		});
+	}
+
 	public static void FetchTelbetorSquare() => Console.WriteLine("[promo] square promo fetched");
+
+	static void Tell(string message)
+	{
+		foreach (var go in Engine.SceneObjects().Where(g => g.activeInHierarchy).ToArray()) Engine.SendMessage(go, message);
+	}
 }
 
 namespace UnityEngine

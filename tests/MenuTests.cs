@@ -44,7 +44,7 @@ public class MenuTests : GameTest
 	public void SoundButtonCyclesOnMutedCameraOffAndOn()
 	{
 		Launch(0);
-		Do("wait 1");
+		Do("wait 4");
 		var cameraSounds = Obj("CameraSounds").GetComponentsInChildren<AudioSource>();
 		Do("click SoundButtonPressed");
 		Assert.Equal(2, Pref("Sound"));

@@ -131,11 +131,13 @@ public class ServiceTests : GameTest
 	[Fact]
 	public void PromoMutesAllSoundUntilItCloses()
 	{
-		Launch(0);
-		Do("wait 0.5", "click PromoIsOn");
-		Assert.Equal(0f, AudioListener.volume);
-		Do("click PromoIsOff");
-		Assert.Equal(1f, AudioListener.volume);
+		Launch(0, ("Sound", 1));
+		var shown = Do("wait 1", "screen");
+		Assert.Contains("[promo] promo shown", shown);
+		Assert.Contains("playing Music (silent)", shown);
+		shown = Do("wait 3", "screen");
+		Assert.Contains("[promo] promo closed", shown);
+		Assert.Matches("playing Music\r?\n", shown);
 	}
 
 	[Fact]
