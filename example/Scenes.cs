@@ -178,6 +178,7 @@ public static class Scenes
 		var heli = Obj("Helicopter", null, default, "Helicopter");
 		var police = heli.AddComponent<NPC_Helicopter_Police>();
 		police.policeSpikes = spikes;
+		// Far enough ahead that spikes dropped at chase speed (up to 30 a second) land in the car's path.
 		police.followDist = 18;
 		Obj("Body", heli.transform, new Vector3(0, 8.5f, 0)).AddComponent<Renderer>();
 		Sound(heli, "rotor", true);
