@@ -239,7 +239,6 @@ public static class Scenes
 		var sounds = Obj("CameraSounds", go.transform).transform;
 		var bestScore = UIText(canvas, "BestScore", "0");
 		var money = UIText(canvas, "Money", "$ 0");
-		Text score = null;
 		var sun = Obj("Sun", null, new Vector3(0, 30, 0)).AddComponent<Light>();
 
 		PlayerControl control = null;
@@ -251,7 +250,7 @@ public static class Scenes
 			control.girlsVoices = Clips("girl", 3);
 			control.speedUpVoices = Clips("speedUp", 2);
 			control.carSkids = Particles(go.transform, "Skids", true, false);
-			control.score = score = UIText(canvas, "Score", "0", "Score");
+			control.score = UIText(canvas, "Score", "0", "Score");
 			control.bestScore = bestScore;
 			control.money = money;
 			control.newRecordFX = Obj("NewRecord", canvas, default, null, false, true);

@@ -92,11 +92,14 @@ namespace UnityEngine
 			building = true;
 			try { SceneBuilder?.Invoke(scene); }
 			finally { building = false; }
-			var built = objects.Skip(first).ToList();
-			foreach (var go in built)
-				if (go.activeInHierarchy) foreach (var c in go.components.ToArray()) Wake(c);
-			foreach (var go in built)
-				if (go.activeInHierarchy) foreach (var c in go.components.ToArray()) c.OnActivated();
+			WakeAndActivate(objects.Skip(first).ToList().Where(g => g.activeInHierarchy));
+		}
+
+		/// <summary>Awake for every component of the objects, then their activation (playOnAwake and the like).</summary>
+		static void WakeAndActivate(IEnumerable<GameObject> gos)
+		{
+			foreach (var go in gos) foreach (var c in go.components.ToArray()) Wake(c);
+			foreach (var go in gos) foreach (var c in go.components.ToArray()) c.OnActivated();
 		}
 
 		internal static void Wake(Component c)
@@ -109,9 +112,7 @@ namespace UnityEngine
 		internal static void Activated(GameObject root)
 		{
 			if (!InScene(root) || building) return;
-			var tree = Tree(root.transform).Where(t => t.gameObject.activeInHierarchy).ToList();
-			foreach (var t in tree) foreach (var c in t.gameObject.components.ToArray()) Wake(c);
-			foreach (var t in tree) foreach (var c in t.gameObject.components.ToArray()) c.OnActivated();
+			WakeAndActivate(Tree(root.transform).Select(t => t.gameObject).Where(g => g.activeInHierarchy).ToList());
 		}
 
 		internal static void Deactivated(GameObject root)

@@ -167,14 +167,13 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public List<AnimationClip> clips = new List<AnimationClip>();
-		AnimationClip current;
 		float elapsed;
 		int nextEvent;
 		readonly Queue<AnimationClip> queued = new Queue<AnimationClip>();
 
-		public bool isPlaying => current != null;
 		/// <summary>The clip playing now, or null.</summary>
-		public AnimationClip playing => current;
+		public AnimationClip playing { get; private set; }
+		public bool isPlaying => playing != null;
 
 		public void AddClip(AnimationClip c, string newName) => clips.Add(c);
 		public AnimationClip GetClip(string name) => clips.FirstOrDefault(c => c.name == name);
@@ -182,15 +181,15 @@ namespace UnityEngine
 		public bool Play(string name) => Start(GetClip(name));
 		public void PlayQueued(string name)
 		{
-			if (current == null) Play(name);
+			if (playing == null) Play(name);
 			else queued.Enqueue(GetClip(name));
 		}
-		public void Stop() { current = null; queued.Clear(); }
+		public void Stop() { playing = null; queued.Clear(); }
 
 		bool Start(AnimationClip c)
 		{
 			if (c == null) return false;
-			current = c;
+			playing = c;
 			elapsed = 0f;
 			nextEvent = 0;
 			return true;
@@ -200,15 +199,15 @@ namespace UnityEngine
 
 		internal override void Advance()
 		{
-			if (current == null || !enabled) return;
-			var c = current;
+			if (playing == null || !enabled) return;
+			var c = playing;
 			elapsed += Time.deltaTime;
 			var events = c.events;
-			while (current == c && nextEvent < events.Count && events[nextEvent].time <= elapsed)
+			while (playing == c && nextEvent < events.Count && events[nextEvent].time <= elapsed)
 				Engine.SendMessage(gameObject, events[nextEvent++].functionName);
-			if (current == c && elapsed >= c.length)
+			if (playing == c && elapsed >= c.length)
 			{
-				current = null;
+				playing = null;
 				if (queued.Count > 0) Start(queued.Dequeue());
 			}
 		}

@@ -80,6 +80,8 @@ namespace UnityEngine
 		static bool Overlap(Bounds a, Bounds b) =>
 			a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y && a.min.z < b.max.z && b.min.z < a.max.z;
 
+		static float Axis(Vector3 v, int axis) => axis == 0 ? v.x : axis == 1 ? v.y : v.z;
+
 		/// <summary>The nearest box that the ray enters; boxes that hold the origin are left out.</summary>
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance)
 		{
@@ -93,10 +95,7 @@ namespace UnityEngine
 				bool inside = true, miss = false;
 				for (int axis = 0; axis < 3 && !miss; axis++)
 				{
-					float o = axis == 0 ? origin.x : axis == 1 ? origin.y : origin.z;
-					float d = axis == 0 ? dir.x : axis == 1 ? dir.y : dir.z;
-					float lo = axis == 0 ? b.min.x : axis == 1 ? b.min.y : b.min.z;
-					float hi = axis == 0 ? b.max.x : axis == 1 ? b.max.y : b.max.z;
+					float o = Axis(origin, axis), d = Axis(dir, axis), lo = Axis(b.min, axis), hi = Axis(b.max, axis);
 					if (o < lo || o > hi) inside = false;
 					if (Math.Abs(d) < 1e-7f) { miss = o < lo || o > hi; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;

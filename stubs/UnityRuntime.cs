@@ -96,7 +96,7 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) => values.TryGetValue(key, out int v) ? v : defaultValue;
 		public static void SetInt(string key, int value) => values[key] = value;
 		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void Save() => File.WriteAllLines(FilePath, values.Select(p => p.Key + "=" + p.Value));
+		public static void Save() => File.WriteAllLines(FilePath, Lines());
 		public static IEnumerable<string> Lines() => values.Select(p => p.Key + "=" + p.Value);
 
 		internal static void Load()

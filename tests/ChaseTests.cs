@@ -5,7 +5,6 @@ using Xunit;
 
 public class ChaseTests : GameTest
 {
-	static GameObject[] Tagged(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 	static bool Lit(string star) => Obj(star).GetComponent<Image>().color == Color.yellow;
 	static bool Playing(string sound) => Obj(sound).GetComponent<AudioSource>().isPlaying;
 	static float Hp => Player.GetComponent<PlayerCar>().uihp.line.localScale.x;

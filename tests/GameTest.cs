@@ -46,6 +46,7 @@ public abstract class GameTest : IDisposable
 	protected string Printed => output.ToString();
 
 	protected static GameObject Obj(string name) => Engine.SceneObjects().First(g => g.name == name && g.activeInHierarchy);
+	protected static GameObject[] Tagged(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 	protected static bool Active(string name) => Engine.SceneObjects().Any(g => g.name == name && g.activeInHierarchy);
 	protected static T One<T>() where T : Component => Engine.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).First(c => c != null);
 	protected static string Text(string name) => Obj(name).GetComponent<Text>().text;

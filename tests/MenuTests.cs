@@ -16,12 +16,12 @@ public class MenuTests : GameTest
 		Assert.Contains("[games] signed in", shown);
 		Assert.Contains("Music [Untagged] (0.00, 0.00, 0.00) playing Music", Do("screen"));
 
-		var cars = Engine.SceneObjects().Where(g => g.tag == "Car" && g.activeInHierarchy).ToList();
+		var cars = Tagged("Car");
 		var before = cars.Select(c => c.transform.position.z).ToList();
 		Do("wait 5");
 		Assert.NotEmpty(cars);
 		Assert.All(cars.Zip(before), p => Assert.True(p.First.transform.position.z > p.Second + 20f));
-		Assert.True(Engine.SceneObjects().Count(g => g.tag == "Car" && g.activeInHierarchy) > cars.Count);
+		Assert.True(Tagged("Car").Length > cars.Length);
 
 		var played = Do("click PlayButtonPressed", "wait 1", "screen");
 		Assert.Contains("scene 1:", played);

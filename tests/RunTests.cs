@@ -5,7 +5,6 @@ using Xunit;
 
 public class RunTests : GameTest
 {
-	static GameObject[] Tagged(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 	static GameObject[] Roads() => Engine.SceneObjects().Where(g => g.name.StartsWith("Road") && g.name.EndsWith("(Clone)") && g.activeInHierarchy).ToArray();
 
 	[Fact]
