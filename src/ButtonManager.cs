@@ -399,6 +399,7 @@ public class ButtonManager : MonoBehaviour {
 		// Send Image and Message
 		string shareText = CreateMessageText ();
 		UM_ShareUtility.ShareMedia(string.Empty, shareText, screenImg);
+		Destroy(screenImg);
 	}
 
 	// GameManagment

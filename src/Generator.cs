@@ -121,6 +121,7 @@ public class Generator : MonoBehaviour
 
     public void ChaseLevelUp()
     {
+        int lastLevel = chaseLevel;
         if (chaseLevel < 5)
         {
             ++chaseLevel;
@@ -165,8 +166,8 @@ public class Generator : MonoBehaviour
 
         }
 
-        // Police cars join at levels 1, 3 and 5; a barricade from level 3; a helicopter at 5.
-        if (chaseLevel == 1 || chaseLevel == 3 || chaseLevel == 5)
+        // Police cars join on reaching levels 1, 3 and 5; a barricade from level 3; a helicopter at 5.
+        if (chaseLevel != lastLevel && (chaseLevel == 1 || chaseLevel == 3 || chaseLevel == 5))
         {
             poolManager.PlaceRandomPoliceRegularCar(new Vector3(0f, 0f, player.transform.position.z-15f));
         }

@@ -26,9 +26,8 @@ public class Localizer : MonoBehaviour
 
         foreach (string line in langText)
         {
-            // Each line is key=value; a value containing '=' is cut at the first one, and a line
-            // with no value throws.
-            string[] pair = line.Split(new string[] { "=" }, System.StringSplitOptions.RemoveEmptyEntries);
+            // Each line is key=value, split at the first '=' only; a line with no value throws.
+            string[] pair = line.Split(new string[] { "=" }, 2, System.StringSplitOptions.RemoveEmptyEntries);
 
             string text = pair[0];
 

@@ -276,9 +276,9 @@ public class PlayerCar : MonoBehaviour
 			tag = "Crash";
 			aScr.isPlayerDown = true;
 			speedFX.SetActive(false);
-			// A new enumerator is passed here, so this does not stop a Shoot coroutine that is
-			// already running.
-			StopCoroutine(Shoot());
+			// Stops a Shoot coroutine that is still waiting to fire, and puts its shooter away.
+			StopAllCoroutines();
+			shooter.SetActive(false);
 			shootNow = false;
 		}
 	}

@@ -41,6 +41,7 @@ public class ScreenShooter : MonoBehaviour {
 		Destroy(rt);
 		
 		byte[] bytes = screenShot.EncodeToPNG(); //Converting our screenshot to Bytes
+		Destroy(screenShot);
 		string filename = ScreenShotName(resWidth, resHeight);
 		File.WriteAllBytes(filename, bytes); //Framing our screenshot into '.png' format
 		Debug.Log(string.Format("Took screenshot to: {0}", filename)); //Debugging
