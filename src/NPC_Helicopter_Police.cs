@@ -17,7 +17,7 @@ public class NPC_Helicopter_Police : MonoBehaviour
 		moveSmooth = 10f/moveSmooth;
 		// A single spike strip is made and parked 250 to the side; each drop moves that same
 		// object.
-		policeSpikes = Instantiate(policeSpikes, Vector3.right*250f, Quaternion.identity) as GameObject;
+		policeSpikes = Instantiate(policeSpikes, Vector3.right*250f, Quaternion.identity);
 	}
 	void Update ()
 	{

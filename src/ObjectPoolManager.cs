@@ -76,15 +76,15 @@ public class ObjectPoolManager : MonoBehaviour
 			{
 				if (enviromentNum == 0)
 				{
-					road = Instantiate(allRoadPartsSummer[k], Vector3.right * 200f, Quaternion.identity) as GameObject;
+					road = Instantiate(allRoadPartsSummer[k], Vector3.right * 200f, Quaternion.identity);
 				}
 				else if (enviromentNum == 1)
 				{
-					road = Instantiate(allRoadPartsWinter[k], Vector3.right * 200f, Quaternion.identity) as GameObject;
+					road = Instantiate(allRoadPartsWinter[k], Vector3.right * 200f, Quaternion.identity);
 				}
 				else if (enviromentNum == 2)
 				{
-					road = Instantiate(allRoadPartsDesert[k], Vector3.right * 200f, Quaternion.identity) as GameObject;
+					road = Instantiate(allRoadPartsDesert[k], Vector3.right * 200f, Quaternion.identity);
 				}
 
 				road.SetActive(false);
@@ -96,7 +96,7 @@ public class ObjectPoolManager : MonoBehaviour
 		{
 			for (int j = 0; j < 3; j++)
 			{
-				GameObject car = Instantiate(allCivCars[i], Vector3.right * 200f, Quaternion.identity) as GameObject;
+				GameObject car = Instantiate(allCivCars[i], Vector3.right * 200f, Quaternion.identity);
 
 				// Sound setting 2 means muted, so pooled objects start muted; the check runs once
 				// here, not again when objects are placed.
@@ -118,7 +118,7 @@ public class ObjectPoolManager : MonoBehaviour
 		{
 			for (int h = 0; h < 2; h++)
 			{
-				GameObject girl = Instantiate(allGirls[g], Vector3.right * 200f, Quaternion.identity) as GameObject;
+				GameObject girl = Instantiate(allGirls[g], Vector3.right * 200f, Quaternion.identity);
 
 				if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 				{
@@ -138,7 +138,7 @@ public class ObjectPoolManager : MonoBehaviour
 		{
 			for (int n = 0; n < 4; n++)
 			{
-				GameObject polRegular = Instantiate(allPoliceRegular[m], Vector3.right * 200f, Quaternion.identity) as GameObject;
+				GameObject polRegular = Instantiate(allPoliceRegular[m], Vector3.right * 200f, Quaternion.identity);
 
 				if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 				{
@@ -156,7 +156,7 @@ public class ObjectPoolManager : MonoBehaviour
 		//Pooling police helicopter
 		for (int p = 0; p < allPoliceHeli.Length; p++)
 		{
-			GameObject heli = Instantiate(allPoliceHeli[p], Vector3.right * 200f, Quaternion.identity) as GameObject;
+			GameObject heli = Instantiate(allPoliceHeli[p], Vector3.right * 200f, Quaternion.identity);
 			if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 			{
 				AudioSource[] hAS = heli.GetComponents<AudioSource>();
@@ -172,7 +172,7 @@ public class ObjectPoolManager : MonoBehaviour
 		//Pooling police barricade
 		for (int o = 0; o < allPoliceBarricade.Length; o++)
 		{
-			GameObject polBarricade = Instantiate(allPoliceBarricade[o], Vector3.right * 200f, Quaternion.identity) as GameObject;
+			GameObject polBarricade = Instantiate(allPoliceBarricade[o], Vector3.right * 200f, Quaternion.identity);
 			polBarricade.SetActive(false);
 			policeBarricade.Add(polBarricade);
 		}
@@ -181,7 +181,7 @@ public class ObjectPoolManager : MonoBehaviour
 		{
 			// Parks the effect at x = 200 but keeps the prefab's own height, which PlaceExplosion
 			// reuses for ground-level blasts.
-			GameObject expl = Instantiate(explEffect, new Vector3(200f, explEffect.transform.position.y, 0f), Quaternion.identity) as GameObject;
+			GameObject expl = Instantiate(explEffect, new Vector3(200f, explEffect.transform.position.y, 0f), Quaternion.identity);
 
 			if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 			{
@@ -198,7 +198,7 @@ public class ObjectPoolManager : MonoBehaviour
 		//Pooling text effects
 		for (int r = 0; r < 6; r++)
 		{
-			GameObject textFx = Instantiate(textEffect, new Vector3(200f, textEffect.transform.position.y, 0f), Quaternion.identity) as GameObject;
+			GameObject textFx = Instantiate(textEffect, new Vector3(200f, textEffect.transform.position.y, 0f), Quaternion.identity);
 			// Score text must sit under the canvas to render; scale is reset to one after
 			// reparenting so the canvas scale does not shrink or grow it.
 			textFx.transform.SetParent(scoreFXCanv);
@@ -212,7 +212,7 @@ public class ObjectPoolManager : MonoBehaviour
 	#region PlaceFunctions
 	public GameObject PlacePlayerCar(int carNum)
 	{
-		GameObject car = Instantiate(allPlayerCars[carNum], Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject car = Instantiate(allPlayerCars[carNum], Vector3.zero, Quaternion.identity);
 
 		if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 		{
