@@ -4,7 +4,7 @@ public class CarSkids : MonoBehaviour {
 
 	void Update () {
 		// Converts the y rotation from degrees to radians, as startRotation expects.
-		float angle = 0.017453292f * transform.eulerAngles.y;
+		float angle = Mathf.Deg2Rad * transform.eulerAngles.y;
 		GetComponent<ParticleSystem> ().startRotation = angle;
 	}
 }

@@ -5,7 +5,7 @@ using Heyzap;
 public class TestSceneScript : MonoBehaviour {
 
 	void Start () {
-		HeyzapAds.Start ("YOUR_HEYZAP_PUBLISHER_ID", 0);
+		HeyzapAds.Start ("YOUR_HEYZAP_PUBLISHER_ID", HeyzapAds.FLAG_NO_OPTIONS);
 		StartCoroutine (StartHeyzap ());
 	}
 
