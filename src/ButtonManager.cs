@@ -356,19 +356,19 @@ public class ButtonManager : MonoBehaviour {
 	public string CreateMessageText()
 	{
 		var coinCount = GetComponent<PlayerControl>().curScore; 
-		string message = "OMG! I scored " + coinCount.ToString () + " points in #PandaRush ! Can you beat my score? " + gameURL.ToString(); 
+		string message = "OMG! I scored " + coinCount.ToString () + " points in #PandaRush ! Can you beat my score? " + gameURL; 
 		if(Application.systemLanguage == SystemLanguage.Russian){
-			message = "Ого! У меня "+coinCount.ToString () +" очков в #PandaRush ! Сможешь побить мой рекорд? "+gameURL.ToString();
+			message = "Ого! У меня "+coinCount.ToString () +" очков в #PandaRush ! Сможешь побить мой рекорд? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.French){
-			message = "Super! J’ai un nouveau record "+coinCount.ToString () +" points dans #PandaRush ! Essaye de me battre!" +gameURL.ToString();
+			message = "Super! J’ai un nouveau record "+coinCount.ToString () +" points dans #PandaRush ! Essaye de me battre!" +gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.German){
-			message = "Toll! Ich habe einen neuen Rekord aufgestellt "+coinCount.ToString () +" Punkte in #PandaRush ! Kannst du ihn brechen? " +gameURL.ToString();
+			message = "Toll! Ich habe einen neuen Rekord aufgestellt "+coinCount.ToString () +" Punkte in #PandaRush ! Kannst du ihn brechen? " +gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Italian){
-			message = "Incredibile! Ho fatto un nuovo record di - "+coinCount.ToString () +" punti a #PandaRush ! Ce la fai a batterlo? "+gameURL.ToString();
+			message = "Incredibile! Ho fatto un nuovo record di - "+coinCount.ToString () +" punti a #PandaRush ! Ce la fai a batterlo? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Portuguese){
-			message = "OMG! Consegui "+coinCount.ToString () +" points no #PandaRush ! Consegues fazer melhor? "+gameURL.ToString();
+			message = "OMG! Consegui "+coinCount.ToString () +" points no #PandaRush ! Consegues fazer melhor? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Spanish){
-			message = "¡No veas! Tengo un nuevo récrod: "+coinCount.ToString () +" puntos en #PandaRush ! ¿Crees que podrás superarme? "+gameURL.ToString();
+			message = "¡No veas! Tengo un nuevo récrod: "+coinCount.ToString () +" puntos en #PandaRush ! ¿Crees que podrás superarme? "+gameURL;
 		}
 		return message;
 	}
@@ -397,8 +397,7 @@ public class ButtonManager : MonoBehaviour {
 		}
 
 		// Send Image and Message
-		string shareText = CreateMessageText ();
-		UM_ShareUtility.ShareMedia(string.Empty, shareText, screenImg);
+		UM_ShareUtility.ShareMedia(string.Empty, CreateMessageText (), screenImg);
 		Destroy(screenImg);
 	}
 
@@ -503,8 +502,7 @@ public class ButtonManager : MonoBehaviour {
 
 	private void SendBestScores()
 	{
-		var bestS = PlayerPrefs.GetInt ("BestScore");
-		UM_GameServiceManager.Instance.SubmitScore ("RR_Score", bestS);
+		UM_GameServiceManager.Instance.SubmitScore ("RR_Score", PlayerPrefs.GetInt ("BestScore"));
 		bestScoreSubmitted = true;
 	}
 

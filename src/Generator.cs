@@ -204,10 +204,7 @@ public class Generator : MonoBehaviour
 
     void SpawnPlayer()
     {
-        int curPcarNum = 0;
-        curPcarNum = PlayerPrefs.GetInt("CurPlayerCarNum");
-
-        player = poolManager.PlacePlayerCar(curPcarNum);
+        player = poolManager.PlacePlayerCar(PlayerPrefs.GetInt("CurPlayerCarNum"));
     }
 
     void Prepare()
@@ -293,8 +290,7 @@ public class Generator : MonoBehaviour
                 float newCarLength = car.GetComponent<Renderer>().bounds.size.z;
                 // Extra gap is the previous full length plus half the new length, e.g. 4 and 4
                 // give 6 more units.
-                float shiftLength = (lastCarLenght + newCarLength * 0.5f);
-                spawnPos.z += shiftLength;
+                spawnPos.z += lastCarLenght + newCarLength * 0.5f;
 
                 int rNum = Random.Range(0, 3);
                 if (rNum == 0) spawnPos.x = -4f;

@@ -323,7 +323,7 @@ public class ObjectPoolManager : MonoBehaviour
 			// placed underground.
 			if (onPosition.y > 0f)
 			{
-				expl.transform.position = new Vector3(onPosition.x, onPosition.y, onPosition.z);
+				expl.transform.position = onPosition;
 			}
 			else
 			{

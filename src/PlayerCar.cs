@@ -188,8 +188,7 @@ public class PlayerCar : MonoBehaviour
 			}
 			else if (bonusName == "Bonus_Dynamite")
 			{
-				int policesCount = Pool.PoliceExplode();
-				pc.ResetChase(policesCount);
+				pc.ResetChase(Pool.PoliceExplode());
 
 			}
 			else if (bonusName == "Bonus_Money")
@@ -198,8 +197,7 @@ public class PlayerCar : MonoBehaviour
 			}
 			else if (bonusName == "Bonus_Speed")
 			{
-				int policesCount = Pool.PoliceExplode();
-				pc.SpeedUp(policesCount);
+				pc.SpeedUp(Pool.PoliceExplode());
 			}
 			else if (bonusName == "Bonus_Shoot")
 			{

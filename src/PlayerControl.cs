@@ -306,8 +306,7 @@ public class PlayerControl : MonoBehaviour
 
 	public void Girls()
 	{
-		int randomVoice = Random.Range(0, girlsVoices.Length);
-		gVAudio.clip = girlsVoices[randomVoice];
+		gVAudio.clip = girlsVoices[Random.Range(0, girlsVoices.Length)];
 		gVAudio.Play();
 	}
 
