@@ -17,14 +17,14 @@ public class NPC_Control : MonoBehaviour
 	/// <summary>
 	/// Speed multiplier on carSpeed, 0 when stopped and up to maxCarSpeed, at most 1.8.
 	/// </summary>
-	private float s = 1f;
+	private float speedFactor = 1f;
 	/// <summary>
 	/// Delays the first light check by two seconds, then checks every frame because the timer stays
 	/// at 0.
 	/// </summary>
 	private float dayTimer = 2f;
 	private float carSpeed = 1f, maxCarSpeed = 1f;
-	private float t;
+	private float probeTimer;
 	private bool slowdown = false, normalizeSpeed = false;
 	
 	private float turnTimer = 0f;
@@ -41,7 +41,7 @@ public class NPC_Control : MonoBehaviour
 		else
 			carSpeed = PlayerControl.nonPlayerSpeed;
 
-		t = Random.Range(.3f, .5f);
+		probeTimer = Random.Range(.3f, .5f);
 
 		engineSound.pitch = Random.Range(.6f, 1.4f);
 		engineSound.Play();
@@ -93,16 +93,16 @@ public class NPC_Control : MonoBehaviour
 					nightLight.SetActive(false);
 			}
 
-			// Moves along local forward, scaled by the multiplier, so s of 0 stops the car where
-			// it stands.
-			transform.Translate(Vector3.forward * carSpeed * s * Time.deltaTime);
+			// Moves along local forward, scaled by speedFactor, so a speedFactor of 0 stops the car
+			// where it stands.
+			transform.Translate(Vector3.forward * carSpeed * speedFactor * Time.deltaTime);
 
-			t -= Time.deltaTime;
+			probeTimer -= Time.deltaTime;
 			
-			if(t < 0f)
+			if(probeTimer < 0f)
 			{
 				// The obstacle probe runs every .15 to .4 seconds, not every frame.
-				t = Random.Range(.15f, .4f);
+				probeTimer = Random.Range(.15f, .4f);
 
 				RaycastHit hit;
 
@@ -139,36 +139,36 @@ public class NPC_Control : MonoBehaviour
 	
 			if(slowdown)
 			{
-				if(s > 0f)
+				if(speedFactor > 0f)
 				{
 					// Brakes at twice the rate it speeds up; the stop sound plays only in the
-					// first moments, while s is above .8.
-					s -= Time.deltaTime*2f;
-					if(!extraStopSound.isPlaying && s > .8f)
+					// first moments, while speedFactor is above .8.
+					speedFactor -= Time.deltaTime*2f;
+					if(!extraStopSound.isPlaying && speedFactor > .8f)
 					{
 						extraStopSound.pitch = Random.Range(.8f, 1.2f);
 						extraStopSound.Play();
 					}
 				}
 				else
-					s = 0f;
+					speedFactor = 0f;
 			}
 			else
-			if(s < maxCarSpeed)
-				s += Time.deltaTime;
+			if(speedFactor < maxCarSpeed)
+				speedFactor += Time.deltaTime;
 			else
-				s = maxCarSpeed;
+				speedFactor = maxCarSpeed;
 			
 			// Pulls a boosted car back to 1 at one unit per second, then clears the flag.
 			if(normalizeSpeed && !slowdown)
 			{
-				if(s > 1f)
+				if(speedFactor > 1f)
 				{
-					s -= Time.deltaTime;
+					speedFactor -= Time.deltaTime;
 				}
 				else
 				{
-					s = 1f;
+					speedFactor = 1f;
 					normalizeSpeed = false;
 				}
 			}
@@ -182,9 +182,9 @@ public class NPC_Control : MonoBehaviour
 			{
 				if(turnTimer < .23f)
 				{
-					// Lane change time is scaled by s, so a slower car takes longer. At s = 1 it
+					// Lane change time is scaled by speedFactor, so a slower car takes longer. At 1 it
 					// reaches .23 in 2.3 seconds.
-					turnTimer += Time.deltaTime*.1f*s;
+					turnTimer += Time.deltaTime*.1f*speedFactor;
 
 					transform.position = new Vector3(Mathf.SmoothStep(transform.position.x, turnTo, turnTimer), transform.position.y, transform.position.z);
 					
@@ -330,7 +330,7 @@ public class NPC_Control : MonoBehaviour
 		else
 			carSpeed = PlayerControl.nonPlayerSpeed;
 
-		t = Random.Range(.3f, .5f);
+		probeTimer = Random.Range(.3f, .5f);
 
 		engineSound.pitch = Random.Range(.6f, 1.4f);
 		engineSound.Play();

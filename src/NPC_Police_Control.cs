@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// A police car holds a shrinking gap d behind the player's z, steers toward the player's x, and
+/// A police car holds a shrinking gap behind the player's z, steers toward the player's x, and
 /// shoots once it is close.
 /// </summary>
 public class NPC_Police_Control : MonoBehaviour
@@ -16,9 +16,9 @@ public class NPC_Police_Control : MonoBehaviour
 	
 	private Vector3 lastPos;
 	
-	private float d, speedDist;
+	private float gap, speedDist;
 	private bool move = true;
-	private float s = 1f;
+	private float followRate = 1f;
 	private float dayTimer = 2f;
 	private Vector3 velo;
 	private Transform playerCar;
@@ -43,12 +43,12 @@ public class NPC_Police_Control : MonoBehaviour
 		siren.Play();
 		siren.time = Random.Range(0f, .9f);
 		
-		d = playerCar.position.z - transform.position.z;
+		gap = playerCar.position.z - transform.position.z;
 		
 		// The gap closes at 4 per second until it is half the spawn gap, then at .28. Shooting
 		// only starts once it is that close.
-		speedDist = d*.5f;
-		s = Random.Range(.5f, 4f);
+		speedDist = gap*.5f;
+		followRate = Random.Range(.5f, 4f);
 		
 		timeToShoot = Random.Range(4f, 7f);
 	}
@@ -59,14 +59,14 @@ public class NPC_Police_Control : MonoBehaviour
 
 		if(move)
 		{
-			if(d > speedDist)
+			if(gap > speedDist)
 			{
 				
-				d -= 4f*Time.deltaTime;
+				gap -= 4f*Time.deltaTime;
 			}
 			else
 			{
-				d -= .28f*Time.deltaTime;
+				gap -= .28f*Time.deltaTime;
 
 				
 				timeToShoot -= Time.deltaTime;
@@ -109,10 +109,10 @@ public class NPC_Police_Control : MonoBehaviour
 
 				Vector3 pos = transform.position;
 				
-				transform.position = Vector3.Lerp(transform.position, playerCar.position, Time.deltaTime*s);
+				transform.position = Vector3.Lerp(transform.position, playerCar.position, Time.deltaTime*followRate);
 
 				// Fixes z from the gap, so only x and y follow the lerp.
-				transform.position = new Vector3(transform.position.x, transform.position.y, playerCar.position.z - d);
+				transform.position = new Vector3(transform.position.x, transform.position.y, playerCar.position.z - gap);
 
 				velo = transform.position - pos;
 
@@ -189,8 +189,8 @@ public class NPC_Police_Control : MonoBehaviour
 			if(DayNight.gameTime < .6f)
 			nightLight.SetActive(false);
 
-		d = playerCar.position.z - transform.position.z;
-		s = Random.Range(1f, 4f);
+		gap = playerCar.position.z - transform.position.z;
+		followRate = Random.Range(1f, 4f);
 
 		StopCoroutine(Shoot());
 		timeToShoot = Random.Range(4f, 7f);
@@ -217,7 +217,7 @@ public class NPC_Police_Control : MonoBehaviour
 
 					collision.rigidbody.AddTorque(new Vector3(0, Random.Range(-10, 10), 0), ForceMode.Impulse);
 
-					if(d < speedDist)
+					if(gap < speedDist)
 						aScr.PlayVoiceFX(false, true, true, false);
 				}
 				else
@@ -227,7 +227,7 @@ public class NPC_Police_Control : MonoBehaviour
 					// Moves the wreck 200 to the side after the explosion, out of the lanes.
 					collision.transform.position += Vector3.right*200f;
 
-					if(d < speedDist)
+					if(gap < speedDist)
 						aScr.PlayVoiceFX(false, true, true, false);
 				}
 				else
@@ -248,7 +248,7 @@ public class NPC_Police_Control : MonoBehaviour
 				if(move)
 				{
 					GetComponent<Rigidbody>().AddForce(velo*carSpeed*2, ForceMode.Impulse);
-					GetComponent<Rigidbody>().AddTorque(0f, Random.Range(-8f, 8f)*s, 0f, ForceMode.Impulse);
+					GetComponent<Rigidbody>().AddTorque(0f, Random.Range(-8f, 8f)*followRate, 0f, ForceMode.Impulse);
 				}
 
 				move = false;

@@ -18,7 +18,7 @@ public class PlayerCar : MonoBehaviour
 
 	private PlayerControl pc;
 	/// <summary>
-	/// Not read in the shown code.
+	/// Not read anywhere.
 	/// </summary>
 	private float carHalfLenght;
 
@@ -31,7 +31,7 @@ public class PlayerCar : MonoBehaviour
 	private int shootCount = 20;
 	private int shootCounter;
 	private float counter;
-	private float randomN;
+	private float shotGap;
 	// Use this for initialization
 	void Start()
 	{
@@ -39,7 +39,7 @@ public class PlayerCar : MonoBehaviour
 		emitMod = damageFX.emission;
 		pc = Camera.main.GetComponent<PlayerControl>();
 		pc.carSkids = carSkids;
-		randomN = Random.Range(0.3f, 0.5f);
+		shotGap = Random.Range(0.3f, 0.5f);
 		if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 		{
 			carCrash.mute = true;
@@ -85,11 +85,11 @@ public class PlayerCar : MonoBehaviour
 				counter += Time.deltaTime;
 				// Fires after a random gap of 0.3–0.5 s; shooting stops once more than shootCount
 				// shots have fired, which is 21 shots.
-				if (counter >= randomN)
+				if (counter >= shotGap)
 				{
 					shootCounter++;
 					counter = 0f;
-					randomN = Random.Range(0.3f, 0.5f);
+					shotGap = Random.Range(0.3f, 0.5f);
 					StartCoroutine(Shoot());
 				}
 				if (shootCounter > shootCount)

@@ -27,9 +27,9 @@ public class PlayerControl : MonoBehaviour
 	private bool move = false;
 	private bool changeLine = false;
 	private Vector3 playerVelocity;
-	private float t;
-	private float s;
-	private float chaseLvl;
+	private float steer;
+	private float speedFactor;
+	private float chaseTimer;
 	private bool chaseStart;
 	private float scoreDistCounter;
 	public Text score;
@@ -93,7 +93,7 @@ public class PlayerControl : MonoBehaviour
 			}
 			else
 			{
-				// Each tap flips the target lane; t then moves toward +1 or -1.
+				// Each tap flips the target lane; steer then moves toward +1 or -1.
 				changeLine = !changeLine;
 
 				StartCoroutine(Skids());
@@ -127,28 +127,28 @@ public class PlayerControl : MonoBehaviour
 				}
 
 				carEngineSound.volume = 1f;
-				carEngineSound.pitch = 0.4f + (s * 0.5f);
+				carEngineSound.pitch = 0.4f + (speedFactor * 0.5f);
 				Vector3 prevPos = player.transform.position;
 
-				// The speed factor s goes from 0 to 1 in one second, then creeps by 0.1 per second
+				// The speed factor goes from 0 to 1 in one second, then creeps by 0.1 per second
 				// up to 1.5, e.g. about 6 s to reach 1.5 from 1.
-				if (s < 1f)
+				if (speedFactor < 1f)
 				{
-					s += Time.deltaTime;
+					speedFactor += Time.deltaTime;
 
 				}
-				else if (s < 1.5f)
+				else if (speedFactor < 1.5f)
 				{
-					s += Time.deltaTime * 0.1f;
+					speedFactor += Time.deltaTime * 0.1f;
 
 				}
 				else
 				{
-					s = 1.5f;
+					speedFactor = 1.5f;
 
 				}
 
-				player.transform.Translate(player.transform.forward * playerSpeed * s * Time.deltaTime, Space.World);
+				player.transform.Translate(player.transform.forward * playerSpeed * speedFactor * Time.deltaTime, Space.World);
 
 
 				playerVelocity = player.transform.position - prevPos;
@@ -157,30 +157,30 @@ public class PlayerControl : MonoBehaviour
 				{
 					if (changeLine)
 					{
-						if (t < 1f)
+						if (steer < 1f)
 						{
 							// Lane change is slower during a speed boost (0.07 instead of 0.15) to
 							// keep steering stable at the boosted speed.
-							t += Time.deltaTime * playerSpeed * 0.15f * s;
+							steer += Time.deltaTime * playerSpeed * 0.15f * speedFactor;
 
 						}
 						else
 						{
-							t = 1f;
+							steer = 1f;
 
 						}
 
 					}
 					else
 					{
-						if (t > -1f)
+						if (steer > -1f)
 						{
-							t -= Time.deltaTime * playerSpeed * 0.15f * s;
+							steer -= Time.deltaTime * playerSpeed * 0.15f * speedFactor;
 
 						}
 						else
 						{
-							t = -1f;
+							steer = -1f;
 
 						}
 					}
@@ -190,43 +190,43 @@ public class PlayerControl : MonoBehaviour
 					// half speed
 					if (changeLine)
 					{
-						if (t < 1f)
+						if (steer < 1f)
 						{
-							t += Time.deltaTime * playerSpeed * 0.07f * s;
+							steer += Time.deltaTime * playerSpeed * 0.07f * speedFactor;
 
 						}
 						else
 						{
-							t = 1f;
+							steer = 1f;
 
 						}
 
 					}
 					else
 					{
-						if (t > -1f)
+						if (steer > -1f)
 						{
-							t -= Time.deltaTime * playerSpeed * 0.07f * s;
+							steer -= Time.deltaTime * playerSpeed * 0.07f * speedFactor;
 
 						}
 						else
 						{
-							t = -1f;
+							steer = -1f;
 
 						}
 					}
 				}
 
-				// t in [-1, 1] is turned into a yaw of up to ±35 degrees; the forward translation
-				// then carries the car sideways.
-				player.transform.eulerAngles = new Vector3(0f, t * 35f, 0f);
+				// steer in [-1, 1] is turned into a yaw of up to ±35 degrees; the forward
+				// translation then carries the car sideways.
+				player.transform.eulerAngles = new Vector3(0f, steer * 35f, 0f);
 
 				if (chaseStart)
 				{
-					chaseLvl += Time.deltaTime;
-					if (chaseLvl >= timeToChase)
+					chaseTimer += Time.deltaTime;
+					if (chaseTimer >= timeToChase)
 					{
-						chaseLvl = 0f;
+						chaseTimer = 0f;
 						genScr.ChaseLevelUp();
 					}
 				}
@@ -257,8 +257,8 @@ public class PlayerControl : MonoBehaviour
 	public void Spikes()
 	{
 		changeLine = !changeLine;
-		// Spikes swerve the car: the target lane flips and t jumps to -0.7.
-		t = -0.7f;
+		// Spikes swerve the car: the target lane flips and steer jumps to -0.7.
+		steer = -0.7f;
 	}
 
 	public void MoneyPickUp()
@@ -271,7 +271,7 @@ public class PlayerControl : MonoBehaviour
 
 	public void ResetChase(int policeCount)
 	{
-		chaseLvl = 0f;
+		chaseTimer = 0f;
 		genScr.ChaseReset();
 		chaseStart = false;
 		curScore += policeCount * 5;
@@ -281,7 +281,7 @@ public class PlayerControl : MonoBehaviour
 
 	public void SpeedUp(int policeCount)
 	{
-		chaseLvl = 0f;
+		chaseTimer = 0f;
 		genScr.ChaseReset();
 		chaseStart = false;
 		curScore += policeCount * 5;
@@ -317,27 +317,27 @@ public class PlayerControl : MonoBehaviour
 		{
 			// Crash score follows the current speed factor in 0.1 bands: 1 point up to 1.15, up to
 			// 5 above 1.45; a boost always gives 5.
-			if (s <= 1.15f)
+			if (speedFactor <= 1.15f)
 			{
 				curScore++;
 				addScore = 1;
 			}
-			else if (s > 1.15f && s <= 1.25f)
+			else if (speedFactor > 1.15f && speedFactor <= 1.25f)
 			{
 				curScore += 2;
 				addScore = 2;
 			}
-			else if (s > 1.25f && s <= 1.35f)
+			else if (speedFactor > 1.25f && speedFactor <= 1.35f)
 			{
 				curScore += 3;
 				addScore = 3;
 			}
-			else if (s > 1.35f && s <= 1.45f)
+			else if (speedFactor > 1.35f && speedFactor <= 1.45f)
 			{
 				curScore += 4;
 				addScore = 4;
 			}
-			else if (s > 1.45f)
+			else if (speedFactor > 1.45f)
 			{
 				curScore += 5;
 				addScore = 5;
@@ -356,9 +356,9 @@ public class PlayerControl : MonoBehaviour
 	public void CamShake()
 	{
 		// A hit costs 0.3 of the speed factor but never takes it below 0.3.
-		if (s > 0.3f)
+		if (speedFactor > 0.3f)
 		{
-			s -= 0.3f;
+			speedFactor -= 0.3f;
 		}
 		GetComponent<Animation>().Play();
 	}
