@@ -355,20 +355,20 @@ public class ButtonManager : MonoBehaviour {
 
 	public string CreateMessageText()
 	{
-		var coinCount = GetComponent<PlayerControl>().curScore; 
-		string message = "OMG! I scored " + coinCount.ToString () + " points in #PandaRush ! Can you beat my score? " + gameURL; 
+		var score = GetComponent<PlayerControl>().curScore; 
+		string message = "OMG! I scored " + score.ToString () + " points in #PandaRush ! Can you beat my score? " + gameURL; 
 		if(Application.systemLanguage == SystemLanguage.Russian){
-			message = "Ого! У меня "+coinCount.ToString () +" очков в #PandaRush ! Сможешь побить мой рекорд? "+gameURL;
+			message = "Ого! У меня "+score.ToString () +" очков в #PandaRush ! Сможешь побить мой рекорд? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.French){
-			message = "Super! J’ai un nouveau record "+coinCount.ToString () +" points dans #PandaRush ! Essaye de me battre!" +gameURL;
+			message = "Super! J’ai un nouveau record "+score.ToString () +" points dans #PandaRush ! Essaye de me battre!" +gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.German){
-			message = "Toll! Ich habe einen neuen Rekord aufgestellt "+coinCount.ToString () +" Punkte in #PandaRush ! Kannst du ihn brechen? " +gameURL;
+			message = "Toll! Ich habe einen neuen Rekord aufgestellt "+score.ToString () +" Punkte in #PandaRush ! Kannst du ihn brechen? " +gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Italian){
-			message = "Incredibile! Ho fatto un nuovo record di - "+coinCount.ToString () +" punti a #PandaRush ! Ce la fai a batterlo? "+gameURL;
+			message = "Incredibile! Ho fatto un nuovo record di - "+score.ToString () +" punti a #PandaRush ! Ce la fai a batterlo? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Portuguese){
-			message = "OMG! Consegui "+coinCount.ToString () +" points no #PandaRush ! Consegues fazer melhor? "+gameURL;
+			message = "OMG! Consegui "+score.ToString () +" points no #PandaRush ! Consegues fazer melhor? "+gameURL;
 		}else if (Application.systemLanguage == SystemLanguage.Spanish){
-			message = "¡No veas! Tengo un nuevo récrod: "+coinCount.ToString () +" puntos en #PandaRush ! ¿Crees que podrás superarme? "+gameURL;
+			message = "¡No veas! Tengo un nuevo récrod: "+score.ToString () +" puntos en #PandaRush ! ¿Crees que podrás superarme? "+gameURL;
 		}
 		return message;
 	}

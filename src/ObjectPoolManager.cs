@@ -103,9 +103,9 @@ public class ObjectPoolManager : MonoBehaviour
 				if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 				{
 					AudioSource[] carAS = car.GetComponents<AudioSource>();
-					foreach (AudioSource ass in carAS)
+					foreach (AudioSource source in carAS)
 					{
-						ass.mute = true;
+						source.mute = true;
 					}
 				}
 				car.SetActive(false);
@@ -123,9 +123,9 @@ public class ObjectPoolManager : MonoBehaviour
 				if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 				{
 					AudioSource[] gAS = girl.GetComponents<AudioSource>();
-					foreach (AudioSource ass in gAS)
+					foreach (AudioSource source in gAS)
 					{
-						ass.mute = true;
+						source.mute = true;
 					}
 				}
 				girl.SetActive(false);
@@ -143,9 +143,9 @@ public class ObjectPoolManager : MonoBehaviour
 				if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 				{
 					AudioSource[] prAS = polRegular.GetComponents<AudioSource>();
-					foreach (AudioSource prAs in prAS)
+					foreach (AudioSource source in prAS)
 					{
-						prAs.mute = true;
+						source.mute = true;
 					}
 				}
 
@@ -160,9 +160,9 @@ public class ObjectPoolManager : MonoBehaviour
 			if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 			{
 				AudioSource[] hAS = heli.GetComponents<AudioSource>();
-				foreach (AudioSource has in hAS)
+				foreach (AudioSource source in hAS)
 				{
-					has.mute = true;
+					source.mute = true;
 				}
 			}
 
@@ -186,9 +186,9 @@ public class ObjectPoolManager : MonoBehaviour
 			if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 			{
 				AudioSource[] eAS = expl.GetComponents<AudioSource>();
-				foreach (AudioSource eas in eAS)
+				foreach (AudioSource source in eAS)
 				{
-					eas.mute = true;
+					source.mute = true;
 				}
 			}
 
@@ -217,9 +217,9 @@ public class ObjectPoolManager : MonoBehaviour
 		if (PlayerPrefs.HasKey("Sound") && PlayerPrefs.GetInt("Sound") == 2)
 		{
 			AudioSource[] plCaras = car.GetComponents<AudioSource>();
-			foreach (AudioSource plCara in plCaras)
+			foreach (AudioSource source in plCaras)
 			{
-				plCara.mute = true;
+				source.mute = true;
 			}
 		}
 
@@ -342,7 +342,7 @@ public class ObjectPoolManager : MonoBehaviour
 	}
 	public void ExplodeAllPolice()
 	{
-		StartCoroutine(explP());
+		StartCoroutine(ExplodePoliceOneByOne());
 	}
 	public void PlaceTextEffect(Vector3 onPosition, int score)
 	{
@@ -445,25 +445,25 @@ public class ObjectPoolManager : MonoBehaviour
 	/// Explodes and hides police one at a time, 0.2 s apart; HideGameObject removes index 0 from
 	/// activePolice each pass, so the loop ends when the list is empty.
 	/// </summary>
-	IEnumerator explP()
+	IEnumerator ExplodePoliceOneByOne()
 	{
 		while (activePolice.Count > 0)
 		{
-			GameObject pp = activePolice[0];
+			GameObject police = activePolice[0];
 			// The tag doubles as the pool name passed to HideGameObject, so police prefab tags
 			// must match the names it checks.
-			if (pp.tag == "Barricade")
+			if (police.tag == "Barricade")
 			{
-				PlaceExplosion(pp.transform.position, new Vector3(12f, 3f, 4f));
+				PlaceExplosion(police.transform.position, new Vector3(12f, 3f, 4f));
 			}
-			else if (pp.tag == "Helicopter")
+			else if (police.tag == "Helicopter")
 			{
 				// The helicopter body is above its pivot, so the blast is raised 8.5 units.
-				PlaceExplosion(pp.transform.position + Vector3.up * 8.5f, new Vector3(4f, 3f, 4f));
+				PlaceExplosion(police.transform.position + Vector3.up * 8.5f, new Vector3(4f, 3f, 4f));
 			}
 			else
 			{
-				PlaceExplosion(pp.transform.position, new Vector3(4f, 3f, 4f));
+				PlaceExplosion(police.transform.position, new Vector3(4f, 3f, 4f));
 			}
 			HideGameObject(activePolice[0], activePolice[0].tag);
 			yield return new WaitForSeconds(0.2f);

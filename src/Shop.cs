@@ -27,7 +27,7 @@ public class Shop : MonoBehaviour {
 	private int moneyScore;
 	private int carCount;
 	public GameObject[] cars; //Our car prefabs array
-	private int[] carBuyingStack; //Actual array
+	private int[] carIsBought; //1 for each owned car
 
 	private float engineStartTimer;
 	private int selectedCarNum;
@@ -53,13 +53,13 @@ public class Shop : MonoBehaviour {
 		moneyText.text = "$ " + moneyScore.ToString();
 	
 		//Bought car always will be first, others will gets their data throw PlayerPrefs.
-		carBuyingStack = new int[carCount];
+		carIsBought = new int[carCount];
 		// Car 0 is always owned. Any positive saved value counts as bought, and a missing key
 		// reads as 0.
-		carBuyingStack [0] = 1; 
+		carIsBought [0] = 1; 
 		for (int i = 1; i < carCount; i++) {
 			int curSaveData = PlayerPrefs.GetInt("IsCarBuyedInd" + i);
-			carBuyingStack[i] = curSaveData;
+			carIsBought[i] = curSaveData;
 			if(curSaveData > 0){
 				cars[i].GetComponent<Renderer>().material = carMat;
 				cars[i].tag = "Player";
@@ -128,7 +128,7 @@ public class Shop : MonoBehaviour {
 			// The index comes from the target position, not the camera's current spot. For
 			// example, z 24 gives car 2.
 			int carInd = (int)(curCarPos.z / 12.0f); //Getting car ID
-			carBuyingStack[carInd] = 1; //Local saving
+			carIsBought[carInd] = 1; //Local saving
 			PlayerPrefs.SetInt("IsCarBuyedInd" + carInd, 1); //Assign the car as bought 
 			// The old car's effect is stopped before selectedCarNum is replaced.
 			cars[selectedCarNum].GetComponent<CarShopFX>().CarEndFX();
@@ -156,7 +156,7 @@ public class Shop : MonoBehaviour {
 		int curInd = (int)(curCarPos.z / 12.0f);
 
 		int curCost = 0;
-		if(carBuyingStack[curInd] == 0){
+		if(carIsBought[curInd] == 0){
 			priceText.gameObject.SetActive(true);
 			goKey.SetActive(false);
 			// Car 0 costs 100, car 1 costs 150, car 2 costs 300 and car 3 costs 550.
@@ -196,8 +196,8 @@ public class Shop : MonoBehaviour {
 	}
 
 	void CheckForTallDevice(){
-		float scrDif = (float)Screen.height /  Screen.width;
-		if(scrDif > 1.9f){
+		float camRatio = (float)Screen.height /  Screen.width;
+		if(camRatio > 1.9f){
 			// Applies when height over width is above 1.9; for example, 2340 x 1080 gives 2.17.
 			canvSc.matchWidthOrHeight = 0.0f; //Background gets fitted to the width on tall screens
 			Camera.main.orthographicSize = 5;
