@@ -6,7 +6,7 @@ public class CompliteMission : MonoBehaviour {
 	public GameObject moneyGO;
 
 	/// <summary>
-	/// Called from outside, likely an animation event, to move to the next mission.
+	/// Called by an animation event of the mission panel to move to the next mission.
 	/// </summary>
 	public void SetMissionCompliteEvent () {
 		achM.SetNewMission ();
