@@ -303,7 +303,7 @@ public class Generator : MonoBehaviour
             }
 
             // Keeps at most 10 live cars, recycling the oldest.
-            if (allCars.Count > 10f)
+            if (allCars.Count > 10)
             {
                 poolManager.HideGameObject(allCars[0], "Car");
                 allCars.RemoveAt(0);
